@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace SettingsSerializer
+{
+    public class SettingsSerializer : SettingsSerializerOririnal
+    {
+        public String settingsFile = "";
+        public String settingsPath = "";
+        public String lastError = "";
+        public List<object> controls = new List<object>();
+
+        public SettingsSerializer(String applicationName)
+        {
+            try
+            {
+                String applicationPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), applicationName);
+                // For "MyApp" the file is MyApp.dat inside the MyApp folder.
+                String settingsData = applicationName + ".dat";
+
+                if (!Directory.Exists(applicationPath))
+                    Directory.CreateDirectory(applicationPath);
+
+                this.settingsPath = applicationPath;
+                this.settingsFile = Path.Combine(applicationPath, settingsData);
+            }
+            catch (Exception ex) 
+            { 
+                // On failure both paths stay empty and only lastError is set, so later Serialize
+                // and Deserialize calls fail too.
+                this.lastError = ex.Message; 
+            }
+            
+        }
+
+        public override void saveSettingsToDat()
+        {
+        }
+
+        public override void loadSettingsFromDat()
+        {
+        }
+
+        public void Serialize(Hashtable addresses)
+        {
+            try
+            {
+                // FileMode.Create truncates an existing file, so a failed write can leave the
+                // previous settings lost.
+                FileStream fileStream = new FileStream(this.settingsFile, FileMode.Create);
+                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Serialize(fileStream, addresses);
+                // Close is skipped when Serialize throws, leaving the stream open until it is
+                // finalized.
+                fileStream.Close();
+            }
+            catch (Exception ex)
+            {
+                this.lastError = ex.Message;
+            }
+
+        }
+
+        public Hashtable Deserialize()
+        {
+            try
+            {
+                Hashtable deserializedHash = null;
+                FileStream fileStream = new FileStream(this.settingsFile, FileMode.Open);
+                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new HashtableBinder();
+                // Any type other than Hashtable in the file makes the binder throw, so the call
+                // ends in the catch and returns null.
+                deserializedHash = (Hashtable)binaryFormatter.Deserialize(fileStream);
+                fileStream.Close();
+                return deserializedHash;
+            }
+            catch (Exception ex)
+            {
+                this.lastError = ex.Message;
+                // Null means a missing, unreadable or rejected file; lastError holds the reason.
+                return null;
+            }
+        }
+    }
+
+    internal sealed class HashtableBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            // Only the Hashtable type name itself is checked here, with the assembly name ignored.
+            if (typeName == typeof(Hashtable).FullName)
+                return typeof(Hashtable);
+            throw new SerializationException("Unexpected type in settings file: " + typeName);
+        }
+    }
+}
