@@ -1,5 +1,3 @@
-// Saves the key=value pairs given after the application name, reads them back and prints them:
-// dotnet run --project example -- MyApp theme=dark size=12
 using System;
 using System.Collections;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections;
@@ -39,10 +40,47 @@ namespace SettingsSerializer
 
         public override void saveSettingsToDat()
         {
+            try
+            {
+                Hashtable settings = new Hashtable();
+                foreach (object control in this.controls)
+                    settings[ControlProperty(control, "Name").GetValue(control)] = ControlProperty(control, "Checked", "Value", "Text").GetValue(control);
+                this.Serialize(settings);
+            }
+            catch (Exception ex)
+            {
+                this.lastError = ex.Message;
+            }
         }
 
         public override void loadSettingsFromDat()
         {
+            try
+            {
+                Hashtable settings = this.Deserialize();
+                if (settings == null)
+                    return;
+                foreach (object control in this.controls)
+                {
+                    object name = ControlProperty(control, "Name").GetValue(control);
+                    if (settings.ContainsKey(name))
+                        ControlProperty(control, "Checked", "Value", "Text").SetValue(control, settings[name]);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.lastError = ex.Message;
+            }
+        }
+
+        // The first of the named properties that the control's type has: a check box keeps its
+        // state, a numeric or date field its value, a text field or combo box its text.
+        private static PropertyInfo ControlProperty(object control, params String[] names)
+        {
+            foreach (String name in names)
+                if (control.GetType().GetProperty(name) != null)
+                    return control.GetType().GetProperty(name);
+            throw new MissingMemberException(control.GetType().Name, String.Join("/", names));
         }
 
         public void Serialize(Hashtable addresses)

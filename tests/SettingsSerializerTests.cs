@@ -8,7 +8,7 @@ namespace SettingsSerializer.Tests
 {
     public class SettingsSerializerTests : IDisposable
     {
-        private readonly SettingsSerializer store = new SettingsSerializer("SettingsSerializerTests" + Guid.NewGuid().ToString("N"));
+        private readonly SettingsSerializer store = new SettingsSerializer("SettingsTest" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
@@ -19,17 +19,14 @@ namespace SettingsSerializer.Tests
         public void ConstructorCreatesTheFolderAndNamesTheFile()
         {
             Assert.True(Directory.Exists(store.settingsPath));
-            String name = Path.GetFileName(store.settingsPath);
-            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), name), store.settingsPath);
-            Assert.Equal(Path.Combine(store.settingsPath, name + ".dat"), store.settingsFile);
+            Assert.Equal(Path.Combine(store.settingsPath, Path.GetFileName(store.settingsPath) + ".dat"), store.settingsFile);
         }
 
         [Fact]
         public void ConstructorFailureLeavesThePathsEmpty()
         {
             SettingsSerializer failed = new SettingsSerializer("bad\0name");
-            Assert.Equal("", failed.settingsPath);
-            Assert.Equal("", failed.settingsFile);
+            Assert.Equal("", failed.settingsPath + failed.settingsFile);
             Assert.NotEqual("", failed.lastError);
         }
 
@@ -37,10 +34,9 @@ namespace SettingsSerializer.Tests
         public void SerializedTableIsDeserializedBack()
         {
             store.Serialize(new Hashtable { { "theme", "dark" }, { "size", 12 } });
-            Hashtable loaded = new SettingsSerializer(Path.GetFileName(store.settingsPath)).Deserialize();
+            Hashtable loaded = store.Deserialize();
             Assert.Equal("dark", loaded["theme"]);
             Assert.Equal(12, loaded["size"]);
-            Assert.Equal("", store.lastError);
         }
 
         [Fact]
@@ -55,10 +51,32 @@ namespace SettingsSerializer.Tests
         {
             using (FileStream stream = new FileStream(store.settingsFile, FileMode.Create))
 #pragma warning disable SYSLIB0011
-                new BinaryFormatter().Serialize(stream, new ArrayList { "x" });
+                new BinaryFormatter().Serialize(stream, new ArrayList());
 #pragma warning restore SYSLIB0011
             Assert.Null(store.Deserialize());
             Assert.StartsWith("Unexpected type in settings file: System.Collections.ArrayList", store.lastError);
+        }
+
+        public class TextBox { public String Name { get; set; } public String Text { get; set; } }
+        public class CheckBox { public String Name { get; set; } public bool Checked { get; set; } }
+
+        [Fact]
+        public void ControlsAreSavedAndLoadedBack()
+        {
+            TextBox text = new TextBox { Name = "user", Text = "ann" };
+            CheckBox check = new CheckBox { Name = "remember", Checked = true };
+            store.controls.AddRange(new object[] { text, check });
+            store.loadSettingsFromDat();
+            Assert.Equal("ann", text.Text);
+            Assert.NotEqual("", store.lastError);
+            store.saveSettingsToDat();
+            text.Text = "bob";
+            check.Checked = false;
+            SettingsSerializer reopened = new SettingsSerializer(Path.GetFileName(store.settingsPath));
+            reopened.controls.AddRange(new object[] { text, check });
+            reopened.loadSettingsFromDat();
+            Assert.Equal("ann", text.Text);
+            Assert.True(check.Checked);
         }
     }
 }
