@@ -14,6 +14,8 @@ namespace SettingsSerializer
         public String settingsPath = "";
         public String lastError = "";
         public List<object> controls = new List<object>();
+        // A check box keeps its state, a numeric or date field its value, a text field or combo box its text.
+        private static readonly String[] valueProperties = { "Checked", "Value", "Text" };
 
         public SettingsSerializer(String applicationName)
         {
@@ -44,7 +46,7 @@ namespace SettingsSerializer
             {
                 Hashtable settings = new Hashtable();
                 foreach (object control in this.controls)
-                    settings[ControlProperty(control, "Name").GetValue(control)] = ControlProperty(control, "Checked", "Value", "Text").GetValue(control);
+                    settings[ControlProperty(control, "Name").GetValue(control)] = ControlProperty(control, valueProperties).GetValue(control);
                 this.Serialize(settings);
             }
             catch (Exception ex)
@@ -64,7 +66,7 @@ namespace SettingsSerializer
                 {
                     object name = ControlProperty(control, "Name").GetValue(control);
                     if (settings.ContainsKey(name))
-                        ControlProperty(control, "Checked", "Value", "Text").SetValue(control, settings[name]);
+                        ControlProperty(control, valueProperties).SetValue(control, settings[name]);
                 }
             }
             catch (Exception ex)
@@ -73,13 +75,15 @@ namespace SettingsSerializer
             }
         }
 
-        // The first of the named properties that the control's type has: a check box keeps its
-        // state, a numeric or date field its value, a text field or combo box its text.
+        // The first of the named properties that the control's type has.
         private static PropertyInfo ControlProperty(object control, params String[] names)
         {
             foreach (String name in names)
-                if (control.GetType().GetProperty(name) != null)
-                    return control.GetType().GetProperty(name);
+            {
+                PropertyInfo property = control.GetType().GetProperty(name);
+                if (property != null)
+                    return property;
+            }
             throw new MissingMemberException(control.GetType().Name, String.Join("/", names));
         }
 
