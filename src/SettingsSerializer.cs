@@ -91,14 +91,12 @@ namespace SettingsSerializer
         {
             try
             {
-                // FileMode.Create truncates an existing file, so a failed write can leave the
-                // previous settings lost.
-                FileStream fileStream = new FileStream(this.settingsFile, FileMode.Create);
+                // Written beside the file and moved over it, so a failed write keeps the previous settings.
+                using FileStream fileStream = new FileStream(this.settingsFile + ".tmp", FileMode.Create);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Serialize(fileStream, addresses);
-                // Close is skipped when Serialize throws, leaving the stream open until it is
-                // finalized.
                 fileStream.Close();
+                File.Move(this.settingsFile + ".tmp", this.settingsFile, true);
             }
             catch (Exception ex)
             {
@@ -112,7 +110,7 @@ namespace SettingsSerializer
             try
             {
                 Hashtable deserializedHash = null;
-                FileStream fileStream = new FileStream(this.settingsFile, FileMode.Open);
+                using FileStream fileStream = new FileStream(this.settingsFile, FileMode.Open);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Binder = new HashtableBinder();
                 // Any type other than Hashtable in the file makes the binder throw, so the call
