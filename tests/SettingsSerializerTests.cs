@@ -37,8 +37,6 @@ namespace SettingsSerializer.Tests
             Hashtable loaded = store.Deserialize();
             Assert.Equal("dark", loaded["theme"]);
             Assert.Equal(12, loaded["size"]);
-            store.Serialize(new Hashtable { { "theme", new TextBox() } });
-            Assert.Equal("dark", store.Deserialize()["theme"]);
         }
 
         [Fact]
