@@ -92,11 +92,12 @@ namespace SettingsSerializer
             try
             {
                 // Written beside the file and moved over it, so a failed write keeps the previous settings.
-                using FileStream fileStream = new FileStream(this.settingsFile + ".tmp", FileMode.Create);
+                String tempFile = this.settingsFile + ".tmp";
+                using FileStream fileStream = new FileStream(tempFile, FileMode.Create);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Serialize(fileStream, addresses);
                 fileStream.Close();
-                File.Move(this.settingsFile + ".tmp", this.settingsFile, true);
+                File.Move(tempFile, this.settingsFile, true);
             }
             catch (Exception ex)
             {
