@@ -87,7 +87,7 @@ namespace SettingsSerializer
             throw new MissingMemberException(control.GetType().Name, String.Join("/", names));
         }
 
-        public void Serialize(Hashtable addresses)
+        public void Serialize(Hashtable settings)
         {
             try
             {
@@ -95,7 +95,7 @@ namespace SettingsSerializer
                 String tempFile = this.settingsFile + ".tmp";
                 using FileStream fileStream = new FileStream(tempFile, FileMode.Create);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
-                binaryFormatter.Serialize(fileStream, addresses);
+                binaryFormatter.Serialize(fileStream, settings);
                 fileStream.Close();
                 File.Move(tempFile, this.settingsFile, true);
             }
