@@ -110,13 +110,12 @@ namespace SettingsSerializer
         {
             try
             {
-                Hashtable deserializedHash = null;
                 using FileStream fileStream = new FileStream(this.settingsFile, FileMode.Open);
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
                 binaryFormatter.Binder = new HashtableBinder();
                 // Any type other than Hashtable in the file makes the binder throw, so the call
                 // ends in the catch and returns null.
-                deserializedHash = (Hashtable)binaryFormatter.Deserialize(fileStream);
+                Hashtable deserializedHash = (Hashtable)binaryFormatter.Deserialize(fileStream);
                 fileStream.Close();
                 return deserializedHash;
             }
